@@ -120,6 +120,14 @@ public static class Program
             {
                 sb.AppendFormat("booster {0} {1}\n", Texts(g), Label(g.transform.GetChild(0).GetComponent<Button>(), buttons));
             }
+            else if (g.GetComponent<DamageInfo>() != null)
+            {
+                sb.AppendFormat("hint {0} at {1}\n", g.GetComponent<TextMeshProUGUI>().text, At(g.transform));
+            }
+            else if (g.name == "Explosion(Clone)")
+            {
+                sb.AppendFormat("explosion at {0}\n", At(g.transform));
+            }
             else if (g.GetComponent<SpriteRenderer>() != null)
             {
                 sb.AppendFormat("tutorial {0} at {1}\n", g.name, At(g.transform));

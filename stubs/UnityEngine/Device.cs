@@ -97,9 +97,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Renderer : Behaviour { }
@@ -115,8 +114,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         public Color startColor, endColor;
-        public Vector3[] positions = new Vector3[2];
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        Vector3[] m_positions = new Vector3[2];
+        public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
     }
 
     public class Camera : Behaviour

@@ -14,9 +14,9 @@ namespace UnityEngine.UI
 
     public class VertexHelper
     {
-        public List<UIVertex> vertices = new List<UIVertex>();
-        public void Clear() { vertices.Clear(); }
-        public void AddUIVertexQuad(UIVertex[] verts) { vertices.AddRange(verts); }
+        List<UIVertex> m_vertices = new List<UIVertex>();
+        public void Clear() { m_vertices.Clear(); }
+        public void AddUIVertexQuad(UIVertex[] verts) { m_vertices.AddRange(verts); }
     }
 
     /// <summary>Marked dirty by SetVerticesDirty or when enabled; the canvas rebuild then calls OnPopulateMesh.</summary>
