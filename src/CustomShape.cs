@@ -31,7 +31,6 @@ public class CustomShape : MonoBehaviour
         System.Array.Fill(distances, 1f);
         m_polygon.DrawPolygon(sides, distances, rotation);
         m_polygon.SetPolygonCollider2D(m_collider);
-        m_polygon.SetVerticesDirty();
         // Grid cells run from the map's corner; the map holder's origin is its centre.
         transform.localPosition = Gameplay.Instance.GetStartLocation(gridIdx) - new Vector2(250f, 220f);
         m_hpText.text = hp.ToString();

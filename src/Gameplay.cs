@@ -207,7 +207,7 @@ public class Gameplay : MonoBehaviour
         {
             // Levels past the sheet cycle through the shape rows starting at row 2. With NumberRow
             // 10, level 10 maps to row 2 and level 12 to row 4.
-            r = 2 + (level - 1) % (m_shapeSheet.NumberRow - 1);
+            r = 2 + (level - 2) % (m_shapeSheet.NumberRow - 2);
         }
         return r;
     }
@@ -366,7 +366,7 @@ public class Gameplay : MonoBehaviour
         Vector2 vel = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * 500f;
         ball.rigidbody2D.velocity = vel;
         m_activeBalls.Add(ballId, ball);
-        ColorUtility.TryParseHtmlString(m_ballSheet.GetValue(ballId + 1, "Sprite(s)"), out ballColor);
+        if (ColorUtility.TryParseHtmlString(m_ballSheet.GetValue(ballId + 1, "Sprite(s)"), out Color sheetColor)) { ballColor = sheetColor; }
         
         // Alien sprites are indexed from ball 1, so ball n uses sprite n-1.
         ball.image.sprite = alienSprites[ballId-1];

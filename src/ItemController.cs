@@ -90,15 +90,15 @@ public class ItemController : MonoBehaviour
     }
 
     /// <summary>
-    /// Safe to call again: entries are created only on the first call, later calls just refresh
-    /// their text and prices in place.
+    /// Safe to call again: entries are created only for rows that have none yet, later calls just
+    /// refresh their text and prices in place.
     /// </summary>
     public void Load(CSVSheet ballSheet) {
-        if (m_itemEntries == null) {
-            m_itemEntries = new List<ItemEntry>();
+        if (m_itemEntries == null || m_itemEntries.Count < ballSheet.NumberRow - 1) {
+            m_itemEntries = m_itemEntries ?? new List<ItemEntry>();
             // Row 0 is the sheet header, so hero index is row - 1 throughout and a sheet with N
             // rows yields N - 1 entries.
-            for (int row = 1; row < ballSheet.NumberRow; row++) {
+            for (int row = m_itemEntries.Count + 1; row < ballSheet.NumberRow; row++) {
                 var itemEntry = Instantiate(m_sampleItemEntry);
                 itemEntry.transform.SetParent(m_itemHolder.transform, false);
                 itemEntry.transform.localScale = Vector3.one;
@@ -107,15 +107,12 @@ public class ItemController : MonoBehaviour
             }
         }
 
-        // A later sheet with more rows than the first load would index past the list, since
-        // entries are never added after the first call.
         for (int row = 1; row < ballSheet.NumberRow; row++) {
             ItemEntry itemEntry = m_itemEntries[row - 1];
             String name = ballSheet.GetValue(row, "Hero Name");
             Color color = Utils.GetColorFromType(row);
-            // Overwrites the type colour from the line above; if parsing fails, TryParseHtmlString
-            // leaves the out value as its default colour rather than the type colour.
-            ColorUtility.TryParseHtmlString(ballSheet.GetValue(row, "Sprite(s)"), out color);
+            // The sheet colour replaces the type colour from the line above when it parses.
+            if (ColorUtility.TryParseHtmlString(ballSheet.GetValue(row, "Sprite(s)"), out Color sheetColor)) { color = sheetColor; }
             // Thousands separators are stripped so "1,500" becomes "1500" before it is turned into
             // a big number.
             string price = ballSheet.GetValue(row, "Base Cost").Replace(",", String.Empty);

@@ -59,8 +59,7 @@ public class ItemEntry : MonoBehaviour
     private JSONObject baseInfo;
 
     /// <summary>
-    /// True until the first UpdateLevelInfo call, which comes from SetInfo and must not play
-    /// level-up effects.
+    /// Set by SetInfo, so that the UpdateLevelInfo call it makes does not play level-up effects.
     /// </summary>
     private bool initInfo = true;
     public Button itemBuyButton => m_itemBuyButton;
@@ -80,6 +79,7 @@ public class ItemEntry : MonoBehaviour
 
         // Update level info
         index = idx;
+        initInfo = true;
         UpdateLevelInfo(Gameplay.Instance.GetBallLevel(idx));
 
         if (idx == 0) {
@@ -150,8 +150,8 @@ public class ItemEntry : MonoBehaviour
             m_itemIcon.GetComponent<Image>().material = null;
         }
         
-        // Only the SetInfo call returns here; every later call is treated as a real level-up and
-        // plays effects.
+        // Only a call from SetInfo returns here; every other call is treated as a real level-up
+        // and plays effects.
         if (initInfo) {
             initInfo = false;
             return;

@@ -14,8 +14,8 @@ public class LineScript : MonoBehaviour
     public LightningBoltPathScript lightningFx;
 
     LineRenderer lineRenderer;
-    // Start is called before the first frame update
-    void Start()
+    // Awake is called when the beam is first activated, before ShotLightningBeam uses the renderer
+    void Awake()
     {
         lineRenderer = GetComponent<LineRenderer>();
         // Both ends start at the origin until Update follows the transforms.

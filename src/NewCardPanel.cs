@@ -62,6 +62,7 @@ public class NewCardPanel : MonoBehaviour, IPointerDownHandler
         itemInfo.GetField(ref nextDame, "NextDamage", null);
 
         txtCardName.SetText(name);
+        txtCardPrice.SetText(price);
         txtCardDame.SetText(dame);
         txtCardNextDame.SetText("+ " + nextDame);
 }

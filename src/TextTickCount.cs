@@ -37,7 +37,7 @@ public class TextTickCount : MonoBehaviour
     {
         if(isCount)
         {
-            eslapedTime += Time.fixedDeltaTime;
+            eslapedTime += Time.deltaTime;
             // elapsedTime is never reset, so after the first delayAnim every frame adds a step.
             if(eslapedTime> delayAnim)
             {

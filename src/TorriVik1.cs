@@ -49,7 +49,7 @@ public class TorriVik1 : MonoBehaviour
     /// </summary>
     void Speak(AudioClip clip, float volume, bool isLoop = false)
     {
-        s_instance.audioSource.Stop();
+        Instance.audioSource.Stop();
         s_instance.audioSource.clip = clip;
         s_instance.audioSource.volume = volume;
         s_instance.audioSource.loop = isLoop;
@@ -57,7 +57,7 @@ public class TorriVik1 : MonoBehaviour
     }
 
     public void Stop() {
-        s_instance.audioSource.Stop();
+        Instance.audioSource.Stop();
     }
 
     public void PlaySelectTab() {

@@ -75,9 +75,9 @@ public class Utils
         a = Vector2.Dot(ab, ab);
         b = Vector2.Dot(ac, ab);
 
-        // t places the closest point on the segment. Clamping to 0–1 keeps it between lineFrom and
-        // lineTo.
-        float t = b / a;
+        // t places the closest point on the segment (lineFrom itself when the segment has no
+        // length). Clamping to 0–1 keeps it between lineFrom and lineTo.
+        float t = a > 0f ? b / a : 0f;
 
         // Set our min/max distance
         if (t < 0.0f) { t = 0.0f; }

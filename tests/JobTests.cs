@@ -61,7 +61,7 @@ public class JobTests : GameTest
         Run("click Buy 1", "tap 360 100");
         string s = Screen;
         Assert.Contains("gold 85 ", s);
-        Assert.Contains("panel NewCardPanel: New hero! | Blip | 1 | + 2", s);
+        Assert.Contains("panel NewCardPanel: New hero! | Blip | 15 | 1 | + 2", s);
         Assert.Contains("hero Blip | Lvl 1 | Atk: 1 | Next Atk: 2 | Cost: $16", s);
         Assert.DoesNotContain("tutorial", s);
         Assert.DoesNotContain("ball at", s);
@@ -111,7 +111,7 @@ public class JobTests : GameTest
         Assert.Contains("open market://details?id=com.telsalia.idlealien", Log.ToString());
         Run("focus off", "focus on");
         s = Screen;
-        Assert.Contains("panel NewCardPanel: New hero! | Nova | 10 | + 20", s);
+        Assert.Contains("panel NewCardPanel: New hero! | Nova | 50 | 10 | + 20", s);
         Assert.Contains("hero Nova | Lvl 1 | Atk: 10 | Next Atk: 20 | Cost: $53", s);
         Assert.DoesNotContain("RatingPopup", s);
         Run("wait 2", "tap 360 100", "wait 0.6");
@@ -155,6 +155,7 @@ public class JobTests : GameTest
         Assert.Contains("sound boostEffect", Log.ToString());
         Assert.Contains("booster Active 30s [Tapx10 0] (locked)", Screen);
         Assert.InRange(G.boosterCooldowns[2], 119.9f, 120f);
+        Assert.DoesNotContain("error", Log.ToString());
         Run("tap 360 890");
         Assert.StartsWith("Lvl 2 | gold 20 |", Screen);
 
@@ -228,8 +229,10 @@ public class JobTests : GameTest
         Run("click CheatSkill");
         Assert.Equal(new[] { -1f, -1f, -1f, -1f }, G.boosterCooldowns);
         Assert.DoesNotContain("(locked)", Screen.Split('\n').Single(l => l.Contains("[Tapx10 0]")));
+        Log.GetStringBuilder().Clear();
         Run("click CheatReset");
         string s = Screen;
+        Assert.DoesNotContain("levelUp", Log.ToString());
         Assert.StartsWith("Lvl 1 | gold 0 | exp 0%\n", s);
         Assert.Equal(("10", true, "360 890"), Shapes().Single());
         Assert.DoesNotContain("ball at", s);

@@ -78,14 +78,15 @@ public class RuleTests : GameTest
         Assert.StartsWith("Lvl 5 |", Screen);
         Assert.Equal(10, Shapes().Count);
         Assert.All(Shapes(), x => Assert.Equal(("60", true), (x.hp, x.boss)));
-        // Level 10 is the sheet's last row; past it HP doubles each level and the rows cycle, stepping
-        // past the last row (one lone shape) at levels 20 and 30.
+        // Level 10 is the sheet's last row; past it HP doubles each level and the shapes cycle through
+        // those of levels 2 to 10.
+        int[] count = { 0, 1, 3, 5, 8, 10, 12, 14, 17, 20, 23 };
         for (int level = 10; level <= 30; ++level)
         {
             Begin(Save(level: level - 1, shapes: new JArray()));
             Assert.StartsWith($"Lvl {level} |", Screen);
             var shapes = Shapes();
-            Assert.Equal(level % 10 == 0 && level > 10, shapes.Count == 1);
+            Assert.Equal(count[level > 10 ? 2 + (level - 2) % 9 : level], shapes.Count);
             string hp = ((BigNumber)2000 * Math.Pow(2, level - 10)).ToString();
             Assert.All(shapes, x => Assert.Equal((hp, level % 5 == 0), (x.hp, x.boss)));
         }
@@ -156,6 +157,10 @@ public class RuleTests : GameTest
             Near(first, points[0]);
             Near(Utils.Rotate(first, 360f / sides), points[1]);
         }
+        var collider = GameObject.Find("CustomShape_1").transform.GetChild(0).GetComponent<PolygonCollider2D>();
+        collider.GetComponent<UnityEngine.UI.Extensions.UIPolygon>().DrawPolygon(4);
+        Run("wait 0.05");
+        Assert.Equal(4, collider.points.Length);
     }
 
     [Fact]
@@ -200,6 +205,7 @@ public class RuleTests : GameTest
         Assert.False(Utils.IntersectLineCircle(o, 1f, new Vector2(-2f, 2f), new Vector2(2f, 2f)));
         Assert.False(Utils.IntersectLineCircle(o, 1f, new Vector2(2f, 0f), new Vector2(5f, 0f)));
         Assert.False(Utils.IntersectLineCircle(o, 1f, new Vector2(-5f, 0f), new Vector2(-2f, 0f)));
+        Assert.True(Utils.IntersectLineCircle(o, 1f, new Vector2(0.5f, 0f), new Vector2(0.5f, 0f)));
     }
 
     [Fact]

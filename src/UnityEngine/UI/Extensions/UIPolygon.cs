@@ -85,6 +85,7 @@ namespace UnityEngine.UI.Extensions
                 VerticesDistances[i] = 1;
             }
             rotation = 0;
+            SetVerticesDirty();
         }
         public void DrawPolygon(int _sides, float[] _VerticesDistances)
         {
@@ -94,6 +95,7 @@ namespace UnityEngine.UI.Extensions
             // build, losing these values.
             VerticesDistances = _VerticesDistances;
             rotation = 0;
+            SetVerticesDirty();
         }
 
         public void DrawPolygon(int _sides, float[] _VerticesDistances, float _rotation)
@@ -101,6 +103,7 @@ namespace UnityEngine.UI.Extensions
             sides = _sides;
             VerticesDistances = _VerticesDistances;
             rotation = _rotation;
+            SetVerticesDirty();
         }
 
         void Update()
