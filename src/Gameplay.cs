@@ -394,14 +394,16 @@ public class Gameplay : MonoBehaviour
         if (ballId > 0)
         {
             BallController ball = null;
-            if (m_activeBalls.ContainsKey(ballId))
+            if (m_ownBalls[ballId] > 0)
             {
-                ball = m_activeBalls[ballId];
+                // An owned ball not thrown yet (its card open or the offline reward pending) gets
+                // the new level when it is thrown.
+                m_activeBalls.TryGetValue(ballId, out ball);
                 ++m_ownBalls[ballId];
                 BigNumbers.BigNumber dps = GetFinalBaseDPS(ballId); float rewardFactor = 1f; float.TryParse(m_ballSheet.GetValue(ballId + 1, "Rewards Factor"), out rewardFactor);
                 float len = 0.2f; float.TryParse(m_ballSheet.GetValue(ballId + 1, "Length"), out len);
                 dps *= m_ownBalls[ballId];
-                ball.SetInfo(len, dps, rewardFactor);
+                if (ball != null) { ball.SetInfo(len, dps, rewardFactor); }
                 
                 
             }
@@ -945,7 +947,7 @@ public class Gameplay : MonoBehaviour
     public void HideRatePopup()
     {
         m_ratingPopup.SetActive(false);
-
+        waitForRating = false;
     }
 
     /// <summary>
@@ -967,6 +969,8 @@ public class Gameplay : MonoBehaviour
             {
                 // Returning from the store after the rating popup grants ball 4 at level 1.
                 m_ownBalls[4] = 1;
+                UpdateTotalDamage();
+                SaveProfile();
                 newCardPanel.GetComponent<NewCardPanel>().SetCardId(4);
                 newCardPanel.SetActive(true);
                 m_itemController.itemEntries[4].UpdateLevelInfo(1);
@@ -983,6 +987,8 @@ public class Gameplay : MonoBehaviour
                 TimeSpan deltaOfflineTime = now.Subtract(lastOfflineTime);
 
                 m_offlineSecs = (int)deltaOfflineTime.TotalSeconds;
+                // As in LoadProfile, with no ball damage there is nothing to earn offline.
+                if (m_totalDamage < 1 && m_totalDamage > -1) { m_offlineSecs = 0; }
             }    
         }
     }
@@ -1003,6 +1009,8 @@ public class Gameplay : MonoBehaviour
             if (waitForRating)
             {
                 m_ownBalls[4] = 1;
+                UpdateTotalDamage();
+                SaveProfile();
                 ThowBall(4);
                 m_itemController.itemEntries[4].UpdateLevelInfo(1);
                 waitForRating = false;
@@ -1018,6 +1026,8 @@ public class Gameplay : MonoBehaviour
                 TimeSpan deltaOfflineTime = now.Subtract(lastOfflineTime);
 
                 m_offlineSecs = (int)deltaOfflineTime.TotalSeconds;
+                // As in LoadProfile, with no ball damage there is nothing to earn offline.
+                if (m_totalDamage < 1 && m_totalDamage > -1) { m_offlineSecs = 0; }
             }
         }
         

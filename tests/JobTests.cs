@@ -105,8 +105,9 @@ public class JobTests : GameTest
         string s = Screen;
         Assert.StartsWith("Lvl 1 | gold 100 |", s);
         Assert.Contains("panel RatingPopup: Rate us for a free hero!", s);
-        Run("click Later");
+        Run("click Later", "focus off", "focus on");
         Assert.DoesNotContain("RatingPopup", Screen);
+        Assert.Equal(0, G.GetBallLevel(4));
         Run("click Buy 4", "click Rate");
         Assert.Contains("open market://details?id=com.telsalia.idlealien", Log.ToString());
         Run("focus off", "focus on");
@@ -114,6 +115,7 @@ public class JobTests : GameTest
         Assert.Contains("panel NewCardPanel: New hero! | Nova | 50 | 10 | + 20", s);
         Assert.Contains("hero Nova | Lvl 1 | Atk: 10 | Next Atk: 20 | Cost: $53", s);
         Assert.DoesNotContain("RatingPopup", s);
+        Assert.Equal(1, (int)Profile["OwnBalls"][4]);
         Run("wait 2", "tap 360 100", "wait 0.6");
         Assert.Equal(1, Count(Screen, "ball at"));
 
@@ -215,6 +217,19 @@ public class JobTests : GameTest
         Run("click Collect", "wait 6.1");
         Assert.Contains("ad: interstitial", Log.ToString());
         Assert.Contains("panel BonusText: + 6", Screen);
+
+        // Upgraded while the reward is pending: the level holds and the ball is thrown once.
+        Begin(Save(gold: "1e3", balls: new[] { 1, 3, 0, 0, 0, 0, 0 }, shapes: Grid(8, "1e6", Dense), lastTime: Ago(10)));
+        Run("click Buy 1", "click Collect", "wait 6.1");
+        Assert.Equal(4, G.GetBallLevel(1));
+        Assert.Equal(1, Count(Screen, "ball at"));
+
+        // No ball, nothing earned: no panel.
+        NewGame();
+        Run("focus off");
+        PlayerPrefs.SetString("LastTime", Ago(10));
+        Run("focus on");
+        Assert.DoesNotContain("ResumePanel", Screen);
     }
 
     [Fact]
