@@ -41,6 +41,6 @@ public class BoosterEntry : MonoBehaviour
     public void ShotLightningBeam()
     {
         m_beam.ShotLightningBeam(transform.position, m_beamTarget.position, m_type);
-        TorriVik1.Instance.PlayBoostEffect();
+        SoundManager.Instance.PlayBoostEffect();
     }
 }

@@ -484,20 +484,20 @@ public class Gameplay : MonoBehaviour
     {
         yield return new WaitForSeconds(waitTime);
         
-        TorriVik1.Instance.PlayMoneyDrop();
+        SoundManager.Instance.PlayMoneyDrop();
     }
 
     IEnumerator PlayMoneyIn(float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
         
-        TorriVik1.Instance.PlayMoneyIn();
+        SoundManager.Instance.PlayMoneyIn();
     }
 
     IEnumerator StartCountOfflineRevenue(float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
-        TorriVik1.Instance.PlayMoneyIn();
+        SoundManager.Instance.PlayMoneyIn();
         if (collectX2Gold)
         {
             bonusText.text = "+ " + (m_offlineEarned * 2).ToString();

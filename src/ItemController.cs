@@ -137,7 +137,7 @@ public class ItemController : MonoBehaviour
     }
 
     void OnSelectTab(int tabIdx) {
-        TorriVik1.Instance.PlaySelectTab();
+        SoundManager.Instance.PlaySelectTab();
         if (tabIdx == 0) {
             m_itemPanel.gameObject.SetActive(true);
             m_boosterPanel.gameObject.SetActive(false);

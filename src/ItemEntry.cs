@@ -159,7 +159,7 @@ public class ItemEntry : MonoBehaviour
         Gameplay.Instance.FocusAlienLevelUp(index);
         lvlUPFX.gameObject.SetActive(true);
         lvlUPFX.Play();
-        TorriVik1.Instance.PlayLevelUp();
+        SoundManager.Instance.PlayLevelUp();
         DamageHintMgr.Instance.AddDamageInfo("Lvl Up", this.transform.position, DamageInfo.DamageType.Crit);
     }
 

@@ -19,7 +19,7 @@ public class SpecialEffectsScript : MonoBehaviour
         obj.transform.localPosition = pos;
         obj.SetActive(true);
         Destroy(obj, 1f);
-        TorriVik1.Instance.PlayBoomFx();
+        SoundManager.Instance.PlayBoomFx();
         s_instance.m_shakePanel.PlayShake();
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Scene-wide sound player with one AudioSource, so only one clip plays at a time.
 /// </summary>
-public class TorriVik1 : MonoBehaviour
+public class SoundManager : MonoBehaviour
 {
     private AudioSource audioSource;
     public AudioClip tabSelect;
@@ -14,16 +14,16 @@ public class TorriVik1 : MonoBehaviour
     public AudioClip boom;
 
     private AudioClip prevClip;
-    private static TorriVik1 s_instance;
+    private static SoundManager s_instance;
 
-    public TorriVik1() { }
+    public SoundManager() { }
 
-    public static TorriVik1 Instance {
+    public static SoundManager Instance {
         get
         {
             if (s_instance == null)
             {
-                s_instance = FindObjectOfType<TorriVik1>();
+                s_instance = FindObjectOfType<SoundManager>();
                 // The AudioSource is fetched only in this getter, so it is set only when Instance
                 // is used first to locate the object.
                 s_instance.audioSource = s_instance.gameObject.GetComponent<AudioSource>();
@@ -47,7 +47,7 @@ public class TorriVik1 : MonoBehaviour
     /// Stops whatever is playing before starting the new clip; a new sound cuts off the previous
     /// one.
     /// </summary>
-    void Speak(AudioClip clip, float volume, bool isLoop = false)
+    void PlaySound(AudioClip clip, float volume, bool isLoop = false)
     {
         Instance.audioSource.Stop();
         s_instance.audioSource.clip = clip;
@@ -61,26 +61,26 @@ public class TorriVik1 : MonoBehaviour
     }
 
     public void PlaySelectTab() {
-        Speak(tabSelect, 1);
+        PlaySound(tabSelect, 1);
     }
 
     public void PlayMoneyIn() {
-        Speak(moneyIn, 1);
+        PlaySound(moneyIn, 1);
     }
 
     public void PlayMoneyDrop() {
-        Speak(moneyDrop, 1);
+        PlaySound(moneyDrop, 1);
     }
 
     public void PlayLevelUp() {
-        Speak(levelUp, 1);
+        PlaySound(levelUp, 1);
     }
 
     public void PlayBoostEffect() {
-        Speak(boostEffect, 1);
+        PlaySound(boostEffect, 1);
     }
 
     public void PlayBoomFx() {
-        Speak(boom, 1);
+        PlaySound(boom, 1);
     }
 }
