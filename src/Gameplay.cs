@@ -138,7 +138,7 @@ public class Gameplay : MonoBehaviour
             hasLoadAndThrowBall = true;
             for (int i = 1; i < m_ownBalls.Count; ++i)
             {
-                if (m_ownBalls[i] > 0) { ThowBall(i); }
+                if (m_ownBalls[i] > 0) { ThrowBall(i); }
             }
         }
 
@@ -315,8 +315,8 @@ public class Gameplay : MonoBehaviour
         return true;
     }
 
-    private float m_lutingTime;
-    private Vector2 m_lutePos;
+    private float m_steerTime;
+    private Vector2 m_steerPos;
 
     public void OnPointerDownDelegate(Vector2 mousePos)
     {
@@ -332,8 +332,8 @@ public class Gameplay : MonoBehaviour
         SpecialEffectsScript.MakeExplosion(new Vector3(localPos.x, localPos.y, 0f));
 
         // Balls steer toward the tap point for 1.5 seconds after the tap.
-        m_lutingTime = 1.5f;
-        m_lutePos = clickPos;
+        m_steerTime = 1.5f;
+        m_steerPos = clickPos;
         
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit2D rayHit = Physics2D.Raycast(ray.origin, ray.direction);
@@ -346,7 +346,7 @@ public class Gameplay : MonoBehaviour
             }
         }        
     }
-    private int iFarmCounting = 0;
+    private int iFrameCounting = 0;
 
     public Vector2 MouseToCanvasPos(Vector2 mousePos)
     {
@@ -355,7 +355,7 @@ public class Gameplay : MonoBehaviour
         return localPos;
     }
 
-    private void ThowBall(int ballId)
+    private void ThrowBall(int ballId)
     {
         Color ballColor = Utils.GetColorFromType(ballId);
         // Entry 0 is tap damage, not a ball, and a type whose color is white is not thrown.
@@ -440,7 +440,7 @@ public class Gameplay : MonoBehaviour
     }
     void OnThrowBall(int ballId)
     {
-        ThowBall(ballId);
+        ThrowBall(ballId);
     }
     public void FocusAlienLevelUp(int ballId)
     {
@@ -522,7 +522,7 @@ public class Gameplay : MonoBehaviour
         {
             for (int i = 1; i < m_ownBalls.Count; ++i)
             {
-                if (m_ownBalls[i] > 0) { ThowBall(i); }
+                if (m_ownBalls[i] > 0) { ThrowBall(i); }
             }
             hasLoadAndThrowBall = true;
         }
@@ -531,10 +531,10 @@ public class Gameplay : MonoBehaviour
 
     public Vector2 SteerToShape(Vector2 pos, Vector2 vel)
     {
-        if (m_lutingTime <= 0f) { return vel; }
+        if (m_steerTime <= 0f) { return vel; }
 
         Angle heading = Mathf.Atan2(vel.y, vel.x);
-        Vector2 dir = m_lutePos - pos;
+        Vector2 dir = m_steerPos - pos;
         float magnitude = dir.magnitude;
         float epsilon = 0.00001f;
         if (magnitude <= epsilon) { return vel; }
@@ -543,7 +543,7 @@ public class Gameplay : MonoBehaviour
         dif.Normalize();
         // Balls are redirected only when the tap point lies within about 81° (0.45π) of their
         // current heading. The result is a unit direction, not a scaled velocity.
-        if ((float)dif < Mathf.PI * 0.45f || (float)dif > Mathf.PI * 1.55f)
+        if (dif < Mathf.PI * 0.45f || dif > Mathf.PI * 1.55f)
         {
             return dir / magnitude;
         }
@@ -557,12 +557,12 @@ public class Gameplay : MonoBehaviour
     {
         // The loading panel hides once a rewarded video is ready, or after 180 frames whichever
         // comes first.
-        if (m_loadingPanel.activeSelf) iFarmCounting++;
+        if (m_loadingPanel.activeSelf) iFrameCounting++;
         if(m_loadingPanel.activeSelf)
-            if(iFarmCounting > 180 || Instance.adManager.IsRewardsVideoReady())
+            if(iFrameCounting > 180 || Instance.adManager.IsRewardsVideoReady())
         {
             m_loadingPanel.SetActive(false);
-            iFarmCounting = 0;
+            iFrameCounting = 0;
         }
         // Ad callbacks only set showAdsDone. The booster or gold collection they unlock is applied
         // here in Update.
@@ -621,9 +621,9 @@ public class Gameplay : MonoBehaviour
             SetLevel();
         }
 
-        if (m_lutingTime >= 0f)
+        if (m_steerTime >= 0f)
         {
-            m_lutingTime -= Time.deltaTime;
+            m_steerTime -= Time.deltaTime;
         }
         for (int i = 0; i < 4; ++i)
         {
@@ -1011,7 +1011,7 @@ public class Gameplay : MonoBehaviour
                 m_ownBalls[4] = 1;
                 UpdateTotalDamage();
                 SaveProfile();
-                ThowBall(4);
+                ThrowBall(4);
                 m_itemController.itemEntries[4].UpdateLevelInfo(1);
                 waitForRating = false;
                 m_ratingPopup.SetActive(false);
