@@ -15,7 +15,7 @@ public class TextTickCount : MonoBehaviour
     int maxMoneyStep;
     public delegate void OnCountDone();
     public event OnCountDone onCountDone;
-    float eslapedTime;
+    float elapsedTime;
     int currentScore = 0;
     bool isCount = false;
     // Start is called before the first frame update
@@ -37,9 +37,9 @@ public class TextTickCount : MonoBehaviour
     {
         if(isCount)
         {
-            eslapedTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
             // elapsedTime is never reset, so after the first delayAnim every frame adds a step.
-            if(eslapedTime> delayAnim)
+            if(elapsedTime> delayAnim)
             {
                 m_currentValue += m_stepValue;
                 // Stops only once the value passes the target. It is then clamped, so the last
@@ -64,7 +64,7 @@ public class TextTickCount : MonoBehaviour
         m_currentValue = currentValue;
         m_stepValue = bonus / numberOfStep;
         isCount = true;
-        eslapedTime = 0;
+        elapsedTime = 0;
         m_targetValue = currentValue + bonus;
     }
 }
