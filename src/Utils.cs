@@ -58,9 +58,9 @@ public class Utils
 
     public static Vector2 Rotate(Vector2 aPoint, float aDegree)
     {
-        float radius = aDegree * Mathf.Deg2Rad;
-        float sinValue = Mathf.Sin(radius);
-        float cosValue = Mathf.Cos(radius);
+        float radians = aDegree * Mathf.Deg2Rad;
+        float sinValue = Mathf.Sin(radians);
+        float cosValue = Mathf.Cos(radians);
         // Counter-clockwise rotation by aDegree about the origin.
         return new Vector2(aPoint.x * cosValue - aPoint.y * sinValue, aPoint.y * cosValue + aPoint.x * sinValue);
     }
