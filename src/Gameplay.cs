@@ -127,7 +127,7 @@ public class Gameplay : MonoBehaviour
             m_itemController.Load(m_ballSheet);
             if (m_level == 1)
             {
-                TutorialController.Instance.ShowTutorialBeginer(m_activeShapes[0].transform.position, m_ballSheet.GetValue(2, "Base Cost"), m_itemController.itemEntries[1]);
+                TutorialController.Instance.ShowTutorialBeginner(m_activeShapes[0].transform.position, m_ballSheet.GetValue(2, "Base Cost"), m_itemController.itemEntries[1]);
             }
         }
 
@@ -288,7 +288,7 @@ public class Gameplay : MonoBehaviour
 
         if (m_level == 1)
         {
-            TutorialController.Instance.ShowTutorialBeginer(m_activeShapes[0].transform.position, m_ballSheet.GetValue(2, "Base Cost"), m_itemController.itemEntries[1]);
+            TutorialController.Instance.ShowTutorialBeginner(m_activeShapes[0].transform.position, m_ballSheet.GetValue(2, "Base Cost"), m_itemController.itemEntries[1]);
         }
     }
 

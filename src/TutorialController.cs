@@ -28,7 +28,7 @@ public class TutorialController : MonoBehaviour
         
     }
 
-    public void ShowTutorialBeginer(Vector2 handPos, BigNumber priceBall1, ItemEntry itemBall1Entry) {
+    public void ShowTutorialBeginner(Vector2 handPos, BigNumber priceBall1, ItemEntry itemBall1Entry) {
         // Places the hand 70 units below and 20 to the right of handPos, in local space.
         handPos.y -= 70;
         handPos.x += 20;
