@@ -501,13 +501,13 @@ public class Gameplay : MonoBehaviour
         if (collectX2Gold)
         {
             bonusText.text = "+ " + (m_offlineEarned * 2).ToString();
-            GainGold((m_offlineEarned * 2));
+            GainGold(m_offlineEarned * 2);
             collectX2Gold = false;
 
         }
         else
         {
-            bonusText.text = "+ " + (m_offlineEarned).ToString();
+            bonusText.text = "+ " + m_offlineEarned.ToString();
             GainGold(m_offlineEarned);
         }
 

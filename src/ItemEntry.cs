@@ -121,9 +121,9 @@ public class ItemEntry : MonoBehaviour
             GetComponent<Image>().sprite = m_itemNotActive;
         }
         else {
-            m_itemLevelText.text = String.Format("Lvl {0}", (level));
+            m_itemLevelText.text = String.Format("Lvl {0}", level);
             var curAtk = m_baseDPS * level;
-            m_itemCurAttackText.text = String.Format("Atk: {0}", (curAtk.ToString()));
+            m_itemCurAttackText.text = String.Format("Atk: {0}", curAtk.ToString());
             m_itemCurAttackText.gameObject.SetActive(true);
             glintLight.SetActive(false);
         }
