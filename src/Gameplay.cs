@@ -16,8 +16,8 @@ public class Gameplay : MonoBehaviour
     /// <summary>
     /// Indexed by BoosterType, whose Count value also serves as "no booster waiting".
     /// </summary>
-    private float[] m_boosterCooldowns = new float[4];
-    private float[] m_boosterDurations = new float[4];
+    private float[] m_boosterCooldowns = new float[(int)BoosterType.Count];
+    private float[] m_boosterDurations = new float[(int)BoosterType.Count];
     /// <summary>
     /// Index 0 is the tap level and each later index is a ball's level, with 0 meaning not owned.
     /// The list has one entry per ball sheet row after the first.
@@ -625,7 +625,7 @@ public class Gameplay : MonoBehaviour
         {
             m_steerTime -= Time.deltaTime;
         }
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)BoosterType.Count; ++i)
         {
             if (m_boosterDurations[i] > 0f)
             {
