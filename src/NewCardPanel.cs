@@ -52,19 +52,19 @@ public class NewCardPanel : MonoBehaviour, IPointerDownHandler
         var itemInfo = ItemController.Instance.GetAlienInfo(id);
         string name = "Unknow";
         string price = "0";
-        string dame = "0x0000";
-        string nextDame = "0x0000";
+        string damage = "0x0000";
+        string nextDamage = "0x0000";
 
         // Each default string stays if its field is missing from the info.
         itemInfo.GetField(ref name, "Name", null);
         itemInfo.GetField(ref price, "Price", null);
-        itemInfo.GetField(ref dame, "Damage", null);
-        itemInfo.GetField(ref nextDame, "NextDamage", null);
+        itemInfo.GetField(ref damage, "Damage", null);
+        itemInfo.GetField(ref nextDamage, "NextDamage", null);
 
         txtCardName.SetText(name);
         txtCardPrice.SetText(price);
-        txtCardDame.SetText(dame);
-        txtCardNextDame.SetText("+ " + nextDame);
+        txtCardDame.SetText(damage);
+        txtCardNextDame.SetText("+ " + nextDamage);
 }
     /// <summary>
     /// Every time the popup opens, taps are blocked again and the particles wait 1 s, the circle
